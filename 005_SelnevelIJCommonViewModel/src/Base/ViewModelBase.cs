@@ -720,5 +720,27 @@ namespace Selnevel.IJ.Common.ViewModel.Base
             // argument.
             return ShowMessageBox(messageBoxType, null);
         }
+
+        /// <summary>
+        ///     指定されたメッセージボックスを、指定されたメッセージで表示します。
+        /// </summary>
+        /// <param name="messageBoxType">
+        ///     表示するポップアップを指定します。
+        /// </param>
+        /// <param name="message">
+        ///     表示するメッセージを指定します。
+        /// </param>
+        /// <returns>
+        ///     メッセージボックスからの結果を返します。
+        /// </returns>
+        protected virtual T1 ShowMessageBox(T2 messageBoxType, string message)
+        {
+            if (ViewModelCommand != null)
+            {
+                return ViewModelCommand.ShowMessageBox<T1, T2>(messageBoxType, message);
+            }
+
+            return default;
+        }
    }
 }

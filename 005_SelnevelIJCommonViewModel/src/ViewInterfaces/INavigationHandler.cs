@@ -1,6 +1,5 @@
 using Selnevel.IJ.Common.ViewModel.Properties;
 using Selnevel.IJ.Common.Utility;
-using Selnevel.IJ.Common.Utility.DetectInfo;
 
 namespace Selnevel.IJ.Common.ViewModel.ViewInterfaces
 {
