@@ -137,10 +137,10 @@ namespace Selnevel.IJ.Common.Utility
 
             // Fire-and-forget: the task is not awaited, so callers use IsAppAnalyzeSendRemains to
             // learn whether sends are still pending.
+            // 未完了の解析イベント件数を増やす
+            IncrementAppAnalyzeRemains();
             var task = Task.Run(() =>
             {
-                // 未完了の解析イベント件数を増やす
-                IncrementAppAnalyzeRemains();
                 // Exceptions from the handler are logged and swallowed, because nothing observes
                 // this task's result.
                 try
@@ -174,10 +174,10 @@ namespace Selnevel.IJ.Common.Utility
 
             // Same fire-and-forget pattern as the single-argument overload; the dictionary is
             // captured by reference, not copied here.
+            // 未完了の解析イベント件数を増やす
+            IncrementAppAnalyzeRemains();
             var task = Task.Run(() =>
             {
-                // 未完了の解析イベント件数を増やす
-                IncrementAppAnalyzeRemains();
                 try
                 {
                     AppAnalyzeHandler?.CollectAndSendEvent(eventName, eventParamDictionary);
@@ -286,8 +286,8 @@ namespace Selnevel.IJ.Common.Utility
 
         #region private method
         /// <summary>
-        /// The count rises inside the task, not before Task.Run, so for a short moment a queued
-        /// event is not yet counted.
+        /// The count rises before Task.Run, so a queued event is counted from the moment it is
+        /// queued.
         /// </summary>
         private static void IncrementAppAnalyzeRemains()
         {
