@@ -79,8 +79,9 @@ namespace Selnevel.IJ.Common.Utility
                 {
                     // A fixed-size buffer: shorter text is padded with zero bytes, and longer text
                     // makes GetBytes throw, which is logged and gives a null result.
-                    target = new byte[(int)strByteSize];
-                    Encoding.UTF8.GetBytes(str, 0, str.Length, target, 0);
+                    var buffer = new byte[(int)strByteSize];
+                    Encoding.UTF8.GetBytes(str, 0, str.Length, buffer, 0);
+                    target = buffer;
                 }
             }
             catch (Exception ex)
