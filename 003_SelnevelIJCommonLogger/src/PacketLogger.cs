@@ -161,7 +161,7 @@ namespace Selnevel.IJ.Common.Logger
             string outFileName =
                 "-w \""
                 + this.logFileDirectoryPath?.Replace("\"", string.Empty)
-                + @"\"
+                + Path.DirectorySeparatorChar
                 + this.adapterName?.Replace("\"", string.Empty)
                 + DateTime.Now.ToString("_yyMMdd_HHmmss", CultureInfo.CurrentCulture)
                 + ".pcap\"";
