@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using Selnevel.IJ.Common.Utility;
 using Selnevel.IJ.Common.ViewModel.Activity;
 using Selnevel.IJ.Common.ViewModel.Base;
@@ -119,11 +120,11 @@ namespace Selnevel.IJ.Common.Tests
         }
 
         [Fact]
-        public void StartupProcessResultsAreRecordedAsValueCanceledOrFailed()
+        public async Task StartupProcessResultsAreRecordedAsValueCanceledOrFailed()
         {
             var page = (PageBase)window.Factory.CreateInstance(nameof(SkippedPage), window);
             page.StartupProcess = () => "started";
-            page.OnNavigatedAsync().Wait();
+            await page.OnNavigatedAsync();
             Assert.Equal("StartupProcess,started", ActivityHistory.LastAsClone.ExecutedProcessList.Single().ToString());
 
             page = (PageBase)window.Factory.CreateInstance(nameof(SkippedPage), window);
@@ -131,14 +132,14 @@ namespace Selnevel.IJ.Common.Tests
             page.StartupProcess = () => { gate.Wait(); return "late"; };
             var navigated = page.OnNavigatedAsync();
             page.CancelStartup();
-            navigated.Wait();
+            await navigated;
             gate.Set();
             Assert.True(page.StartupCanceled);
             Assert.Equal(ViewProcessResult.Canceled, ActivityHistory.LastAsClone.ExecutedProcessList.Single().ProcessResult);
 
             page = (PageBase)window.Factory.CreateInstance(nameof(SkippedPage), window);
             page.StartupProcess = () => throw new InvalidOperationException();
-            page.OnNavigatedAsync().Wait();
+            await page.OnNavigatedAsync();
             Assert.Equal(ViewProcessResult.Failed, ActivityHistory.LastAsClone.ExecutedProcessList.Single().ProcessResult);
         }
 
