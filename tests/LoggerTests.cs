@@ -15,13 +15,6 @@ namespace Selnevel.IJ.Common.Tests
 
         private readonly string folder = Wait.NewFolder();
 
-        public sealed class Calculator : MarshalByRefObject
-        {
-            public int Add(int a, int b) => a + b;
-
-            public int Fail(string reason) => throw new InvalidOperationException(reason);
-        }
-
         public void Dispose() => Directory.Delete(folder, true);
 
         private string NewLogFile()

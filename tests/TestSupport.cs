@@ -71,6 +71,14 @@ namespace Selnevel.IJ.Common.Tests
         }
     }
 
+    /// <summary>A class an app's auto-log proxy wraps.</summary>
+    public sealed class Calculator : MarshalByRefObject
+    {
+        public int Add(int a, int b) => a + b;
+
+        public int Fail(string reason) => throw new InvalidOperationException(reason);
+    }
+
     internal static class Wait
     {
         /// <summary>Polls the condition for up to ten seconds.</summary>

@@ -93,11 +93,6 @@ namespace Selnevel.IJ.Common.Tests
             public T CreateAutoLogProxy<T>(T originalInstance, ILogHandler logger) where T : class => null;
         }
 
-        public sealed class Calculator : MarshalByRefObject
-        {
-            public int Add(int a, int b) => a + b;
-        }
-
         private sealed class Bindable
         {
             private string name;
