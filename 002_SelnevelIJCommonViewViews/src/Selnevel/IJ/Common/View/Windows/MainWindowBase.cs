@@ -125,17 +125,16 @@ namespace Selnevel.IJ.Common.View.Windows
             // so it cannot outlive the page it belongs to.
             DisposeAndDeletePopup();
 
-            // Content is nulled in a separate dispatcher call; by the next call Content is already
-            // null, so the cast to IViewModelBase there finds nothing to dispose.
+            // The page being left is disposed before Content is nulled.
             RunOnUIThread(() =>
                           {
+                              (PageContentBase.Content as IViewModelBase)?.Dispose();
                               PageContentBase.Content = null;
                           });
 
             // Viewに遷移先のViewModelを設定。(NavigateToView)
             RunOnUIThread(() =>
                           {
-                              (PageContentBase.Content as IViewModelBase)?.Dispose();
                               PageContentBase.Content = nextViewModel;
                           });
 
