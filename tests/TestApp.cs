@@ -69,6 +69,8 @@ namespace Selnevel.IJ.Common.Tests
         }
 
         public void Top() => BackToTop();
+
+        public CommandExecutor AppCommand(Action action) => RegisterCommand(action, nameof(AppCommand), ViewCommandType.Empty);
     }
 
     public sealed class FirstPage : PageBase

@@ -106,6 +106,19 @@ namespace Selnevel.IJ.Common.Tests
         }
 
         [Fact]
+        public void ACommandThatThrowsStillReleasesTheGuard()
+        {
+            var first = NavigateTo(nameof(FirstPage));
+            first.AppCommand(() => throw new InvalidOperationException()).Execute();
+
+            Assert.True(Wait.Until(() =>
+            {
+                first.DefaultNextButtonCommand.Execute();
+                return window.Current is SkippedPage;
+            }));
+        }
+
+        [Fact]
         public void AutoNavigateRecordsItsProcessAndBackToTopReachesTheWindow()
         {
             var first = NavigateTo(nameof(FirstPage));

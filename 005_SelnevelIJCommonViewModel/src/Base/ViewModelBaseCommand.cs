@@ -272,11 +272,17 @@ namespace Selnevel.IJ.Common.ViewModel.Base
             return Task.Run(() =>
             {
                 uiControlHandler?.DisableAllControls();
-                action?.Invoke();
-                uiControlHandler?.EnableAllControls();
-                // Cleared without syncObject; CanExecuteCommand relies on this to see the flag
-                // drop while it holds that lock.
-                isExecutingCommand = false;
+                try
+                {
+                    action?.Invoke();
+                }
+                finally
+                {
+                    // Also when the action throws. Cleared without syncObject; CanExecuteCommand
+                    // relies on this to see the flag drop while it holds that lock.
+                    uiControlHandler?.EnableAllControls();
+                    isExecutingCommand = false;
+                }
             });
         }
 
