@@ -84,8 +84,8 @@ namespace Selnevel.IJ.Common.ViewModel.Base
         internal T GetViewStateProperty<T>(ref T field, T initialValue, string propertyName)
         {
             // The value held by the registrant replaces the field, so the field mirrors the
-            // recorded state.
-            field = (T)this.activityRegistrant?.GetOrInitializeState(propertyName, initialValue);
+            // recorded state; without a registrant it is the initial value.
+            field = this.activityRegistrant == null ? initialValue : (T)this.activityRegistrant.GetOrInitializeState(propertyName, initialValue);
             return field;
         }
 
