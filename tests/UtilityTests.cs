@@ -264,6 +264,10 @@ namespace Selnevel.IJ.Common.Tests
             Assert.True(GeneralPurposeOperator.ReadJsonWithCopy(path, folder, out JsonData copied));
             Assert.Equal("a/b", copied.Name);
             Assert.True(File.Exists(Path.Combine(folder, "data.json")));
+            using (new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read))
+            {
+                Assert.True(GeneralPurposeOperator.ReadJson(path, out JsonData shared));
+            }
 
             Assert.False(GeneralPurposeOperator.ReadJson(Path.Combine(folder, "missing.json"), out JsonData missing));
             Assert.Null(missing);

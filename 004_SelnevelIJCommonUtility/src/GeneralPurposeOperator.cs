@@ -244,9 +244,8 @@ namespace Selnevel.IJ.Common.Utility
 
             try
             {
-                // FileMode.Open with the default access, which includes write, so a file open
-                // elsewhere can make the read fail.
-                using (var fs = new FileStream(jsonFilePath, FileMode.Open))
+                // Opened for reading only, so a read-only file, or one shared for reading, is read.
+                using (var fs = new FileStream(jsonFilePath, FileMode.Open, FileAccess.Read))
                 {
                     var ejs = new DataContractJsonSerializer(typeof(T));
                     jsonData = ejs?.ReadObject(fs) as T;
