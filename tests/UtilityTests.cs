@@ -69,11 +69,15 @@ namespace Selnevel.IJ.Common.Tests
         private sealed class PacketLoggerSpy : IPacketLogger
         {
             public int Started;
-            public int Stopped;
+            public int StartsSeenByStop = -1;
 
-            public void CaptureStart() => Interlocked.Increment(ref Started);
+            public void CaptureStart()
+            {
+                Thread.Sleep(50);
+                Interlocked.Increment(ref Started);
+            }
 
-            public void CaptureStop() => Stopped++;
+            public void CaptureStop() => StartsSeenByStop = Started;
         }
 
         private sealed class LangSettings : IUtilitySettings
@@ -189,10 +193,9 @@ namespace Selnevel.IJ.Common.Tests
             CrossModelHandler.InitializePacketLogger(packetLogger);
 
             CrossModelHandler.StartPacketCapture();
-            Assert.True(Wait.Until(() => packetLogger.Started == 1));
             CrossModelHandler.StopPacketCapture();
 
-            Assert.Equal(1, packetLogger.Stopped);
+            Assert.Equal(1, packetLogger.StartsSeenByStop);
             CrossModelHandler.InitializePacketLogger(null);
         }
 

@@ -19,6 +19,10 @@ namespace Selnevel.IJ.Common.Utility
         /// Guards appAnalyzeRemainsCount, which background analytics tasks change concurrently.
         /// </summary>
         private static readonly object SyncObject = new object();
+        /// <summary>
+        /// The background start of the packet capture, which StopPacketCapture waits for.
+        /// </summary>
+        private static Task packetCaptureStartTask = Task.CompletedTask;
 
         /// <summary>
         /// Gets a ALM processing object.
@@ -251,9 +255,9 @@ namespace Selnevel.IJ.Common.Utility
         /// </summary>
         public static void StartPacketCapture()
         {
-            // Start runs on the thread pool but Stop runs synchronously, so a Stop issued right
-            // after Start can reach the logger first.
-            var task = Task.Run(() =>
+            // Start runs on the thread pool; Stop waits for it, so a Stop issued right after Start
+            // still stops the capture that Start launches.
+            packetCaptureStartTask = Task.Run(() =>
             {
                 PacketLogger?.CaptureStart();
             });
@@ -264,6 +268,7 @@ namespace Selnevel.IJ.Common.Utility
         /// </summary>
         public static void StopPacketCapture()
         {
+            Task.WaitAny(packetCaptureStartTask);
             PacketLogger?.CaptureStop();
         }
 
