@@ -18,17 +18,17 @@ namespace Selnevel.IJ.Common.View.Views
         /// <summary>
         /// フォーカスが変更されたコントロール一覧
         /// </summary>
-        private static readonly List<IInputElement> FocusableChangedCtrl = new List<IInputElement>();
+        private readonly List<IInputElement> FocusableChangedCtrl = new List<IInputElement>();
 
         /// <summary>
         /// フォーカスが変更されたデータグリッド一覧
         /// </summary>
-        private static readonly List<DataGrid> FocusableChangedDataGrid = new List<DataGrid>();
+        private readonly List<DataGrid> FocusableChangedDataGrid = new List<DataGrid>();
 
         /// <summary>
         /// 元々IsDefaultがTrueに設定されていたボタン
         /// </summary>
-        private static Button restoreDefaultButton;
+        private Button restoreDefaultButton;
 
         /// <summary>
         /// コンストラクタ
@@ -87,7 +87,7 @@ namespace Selnevel.IJ.Common.View.Views
                 if (e.Property.Name == nameof(IsEnableFocusAndDefault))
                 {
                     // フォーカスと既定ボタンの制御を行う
-                    ChangeControlFocusAndDefault(v, v.IsEnableFocusAndDefault);
+                    v.ChangeControlFocusAndDefault(v, v.IsEnableFocusAndDefault);
                 }
             }
         }
@@ -95,7 +95,7 @@ namespace Selnevel.IJ.Common.View.Views
         /// <summary>
         /// 変更したフォーカスとIsDefaultの情報のクリアを行う
         /// </summary>
-        private static void ClearSavedControlInfo()
+        private void ClearSavedControlInfo()
         {
             // 変更した情報の破棄
             restoreDefaultButton = null;
@@ -119,7 +119,7 @@ namespace Selnevel.IJ.Common.View.Views
         /// </summary>
         /// <param name="dp">操作可能状態を変更するDependencyObject</param>
         /// <param name="isToEnable">無効化するときはfalse、復元時はtrue</param>
-        private static void ChangeControlFocusAndDefault(DependencyObject dp, bool isToEnable)
+        private void ChangeControlFocusAndDefault(DependencyObject dp, bool isToEnable)
         {
             // Disabling walks the logical tree and records what it changes; enabling only replays
             // those records, so the tree is not walked again on restore.
@@ -187,9 +187,8 @@ namespace Selnevel.IJ.Common.View.Views
                             //---------------------------------------
                             // 無効後の復元のための情報を保持
                             childButton = chBut;
-                            // The saved lists are static, so they are shared by every instance of
-                            // this class; disabling two screens before restoring either mixes
-                            // their records.
+                            // The saved records belong to this instance, so each control
+                            // restores only what its own disabling changed.
                             restoreDefaultButton = childButton;
 
                             // 無効化する場合の処理
