@@ -174,8 +174,9 @@ namespace Selnevel.IJ.Common.View.Views
                 {
                     // Content written inside the element in XAML arrives here through the
                     // ContentProperty attribute and becomes a child of the grid below the
-                    // description.
-                    layout.grid.Children.Add(layout.Layout);
+                    // description, in place of any earlier one.
+                    if (e.OldValue is UIElement oldLayout) { layout.grid.Children.Remove(oldLayout); }
+                    if (layout.Layout != null) { layout.grid.Children.Add(layout.Layout); }
                 }
             }
         }

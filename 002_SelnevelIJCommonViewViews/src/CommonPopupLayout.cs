@@ -594,8 +594,9 @@ namespace Selnevel.IJ.Common.View.Views
                 if (e.Property.Name == nameof(Layout))
                 {
                     // The centre content becomes a child of uiLayout, the grid filling the middle
-                    // of the dock panel.
-                    popupLayout.uiLayout.Children.Add(popupLayout.Layout);
+                    // of the dock panel, in place of any earlier one.
+                    if (e.OldValue is UIElement oldLayout) { popupLayout.uiLayout.Children.Remove(oldLayout); }
+                    if (popupLayout.Layout != null) { popupLayout.uiLayout.Children.Add(popupLayout.Layout); }
                 }
                 if (e.Property.Name == nameof(IsMainButtonVisible))
                 {
