@@ -117,18 +117,24 @@ namespace Selnevel.IJ.Common.ViewModel.Activity
         /// </param>
         public static void ConvertAllActivityVmNameToBaseVmNameTemp(Action action)
         {
-            // The names are swapped before the action and swapped back after it, so they end up as
-            // they were. Entries with no BaseViewModelName keep their name throughout.
+            // The names are swapped before the action and swapped back after it, even when it
+            // throws, so they end up as they were. Entries with no BaseViewModelName keep their
+            // name throughout.
             foreach (var viewActivity in History)
             {
                 viewActivity.SwapBaseVmNameForVmName();
             }
 
-            action?.Invoke();
-
-            foreach (var viewActivity in History)
+            try
             {
-                viewActivity.SwapBaseVmNameForVmName();
+                action?.Invoke();
+            }
+            finally
+            {
+                foreach (var viewActivity in History)
+                {
+                    viewActivity.SwapBaseVmNameForVmName();
+                }
             }
         }
 
