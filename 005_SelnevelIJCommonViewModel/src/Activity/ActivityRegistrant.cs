@@ -50,9 +50,9 @@ namespace Selnevel.IJ.Common.ViewModel.Activity
                 }
                 else
                 {
-                    // The list is copied, but the ViewState objects are shared. Assigning
-                    // StateValue on this screen also changes the older entry.
-                    var sourceViewStateList = new List<ViewState>(pa.ViewStateList);
+                    // The list and its ViewState objects are copied, so assigning StateValue on
+                    // this screen leaves the older entry as it was.
+                    var sourceViewStateList = pa.ViewStateList.Select(v => new ViewState(v.StateName, v.StateValue)).ToList();
                     currentViewActivity = new ViewActivity(viewModelName, isSkipOnBack, NavigateState.OnBack, sourceViewStateList, iDtoBack);
                 }
             }
