@@ -397,8 +397,8 @@ namespace Selnevel.IJ.Common.ViewModel.Base
 
         /// <summary>
         /// This pads the wait to at least WaitTimeForAutoNavigated milliseconds. For example, if
-        /// the task took 300 ms and the setting were 1000, the thread sleeps 700 ms more. A null
-        /// task sleeps the full time.
+        /// the task took 300 ms and the setting were 1000, it waits 700 ms more without blocking
+        /// the calling thread. A null task waits the full time.
         /// </summary>
         protected static async Task WaitForOnNavigatedAsync(Task taskForWait)
         {
@@ -412,7 +412,7 @@ namespace Selnevel.IJ.Common.ViewModel.Base
             sw.Stop();
             if (sw.ElapsedMilliseconds < CommonViewModelSettings.WaitTimeForAutoNavigated)
             {
-                Thread.Sleep((int)(CommonViewModelSettings.WaitTimeForAutoNavigated - sw.ElapsedMilliseconds));
+                await Task.Delay((int)(CommonViewModelSettings.WaitTimeForAutoNavigated - sw.ElapsedMilliseconds)).ConfigureAwait(false);
             }
         }
 
@@ -441,7 +441,7 @@ namespace Selnevel.IJ.Common.ViewModel.Base
         {
             // The first use case of type T is wrapped by LoggerFactory.CreateAutoLogger before it
             // is returned. The result is null when none matches.
-            if (appUseCaseList.FirstOrDefault(m => m is T) is T appUseCase)
+            if (appUseCaseList?.FirstOrDefault(m => m is T) is T appUseCase)
             {
                 return LoggerFactory.CreateAutoLogger<T>(appUseCase);
             }
