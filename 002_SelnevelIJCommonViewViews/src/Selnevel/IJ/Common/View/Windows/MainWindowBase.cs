@@ -552,13 +552,15 @@ namespace Selnevel.IJ.Common.View.Windows
             }
 
             var windowHwnd = new System.Windows.Interop.WindowInteropHelper(window).Handle;
-            // The Graphics object and its device context are not released after the read.
+            // The device context and the Graphics object are released after the read.
             var graphics = System.Drawing.Graphics.FromHwnd(windowHwnd);
             var hdc = graphics.GetHdc();
 
             // Reports the horizontal logical pixels per inch as an invariant-culture string, e.g.
             // "96" or "144".
             var dpi = NativeMethods.GetDeviceCaps(hdc, LogPixelsX);
+            graphics.ReleaseHdc(hdc);
+            graphics.Dispose();
 
             return dpi.ToString(System.Globalization.CultureInfo.InvariantCulture);
         }
