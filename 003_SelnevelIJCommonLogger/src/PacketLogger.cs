@@ -63,7 +63,8 @@ namespace Selnevel.IJ.Common.Logger
 
                 int index;
                 // The first process run uses "-D" only to list adapters. Its Process object is
-                // replaced by the capture process, so CaptureStop can only kill the capture.
+                // disposed and replaced by the capture process, so CaptureStop can only kill the
+                // capture.
                 bool canceptable = this.IsAdapterNameAvailable(startInfo, out index);
                 if (canceptable)
                 {
@@ -145,6 +146,7 @@ namespace Selnevel.IJ.Common.Logger
         {
             startInfo.Arguments = this.CreateTsharkArgs(index);
 
+            this.process?.Dispose();
             this.process = Process.Start(startInfo);
         }
 
