@@ -101,7 +101,7 @@ namespace Selnevel.IJ.Common.Logger
         public void TraceLog(string message, [CallerMemberName] string callerName = null, [CallerFilePath] string callerFilePath = null)
         {
             string moduleFileName = this.GetMethodDefinedModuleFileName(callerFilePath);
-            string classname = ConvertClassNameToFilePath(callerFilePath);
+            string classname = ConvertFilePathToClassName(callerFilePath);
             string methodName = callerName;
             this.OutputLog(moduleFileName, classname, methodName, string.Empty, string.Empty, string.Empty, message);
         }
@@ -211,9 +211,9 @@ namespace Selnevel.IJ.Common.Logger
         }
 
         /// <summary>
-        /// クラスパスを変換する
+        /// ファイルパスをクラス名に変換する
         /// </summary>
-        internal string ConvertClassNameToFilePath(string filePath)
+        internal string ConvertFilePathToClassName(string filePath)
         {
             string fileExtension = System.IO.Path.GetExtension(filePath);
 
@@ -221,7 +221,7 @@ namespace Selnevel.IJ.Common.Logger
             {
                 // The method recurses until the extension is gone. For example, "Foo.xaml.cs"
                 // becomes "Foo.xaml", then "Foo".
-                filePath = this.ConvertClassNameToFilePath(System.IO.Path.GetFileNameWithoutExtension(filePath));
+                filePath = this.ConvertFilePathToClassName(System.IO.Path.GetFileNameWithoutExtension(filePath));
             }
 
             return filePath;
@@ -304,8 +304,7 @@ namespace Selnevel.IJ.Common.Logger
         /// </summary>
         private void OutputLog(string definedModuleName, string definedClassName, string methodName, string inputArgs, string outputArgs, string returnMessage, string freeMessage = "")
         {
-            string logSentence;
-            logSentence = OutputLogText(definedModuleName, definedClassName, methodName, inputArgs, outputArgs, returnMessage, freeMessage);
+            string logSentence = OutputLogText(definedModuleName, definedClassName, methodName, inputArgs, outputArgs, returnMessage, freeMessage);
 
             // One lock covers the console write, the file write and the retry list, so lines from
             // different threads are not interleaved and tmpLogList is only touched while the lock

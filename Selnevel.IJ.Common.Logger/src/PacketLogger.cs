@@ -17,7 +17,7 @@ namespace Selnevel.IJ.Common.Logger
         private readonly string exePath;
         private readonly string adapterName;
         private readonly string logFileDirectoryPath;
-        private readonly string dafaultArgs;
+        private readonly string defaultArgs;
 
         /// <summary>
         /// キャプチャプロセス
@@ -37,7 +37,7 @@ namespace Selnevel.IJ.Common.Logger
             this.exePath = exePath;
             this.adapterName = adapterName;
             this.logFileDirectoryPath = logFileDirectoryPath;
-            this.dafaultArgs = defaultArgs;
+            this.defaultArgs = defaultArgs;
         }
 
         /// <summary>
@@ -65,8 +65,7 @@ namespace Selnevel.IJ.Common.Logger
                 // The first process run uses "-D" only to list adapters. Its Process object is
                 // disposed and replaced by the capture process, so CaptureStop can only kill the
                 // capture.
-                bool canceptable = this.IsAdapterNameAvailable(startInfo, out index);
-                if (canceptable)
+                if (this.IsAdapterNameAvailable(startInfo, out index))
                 {
                     //前回キャプチャ削除
                     this.DeleteCaptureFiles();
@@ -170,7 +169,7 @@ namespace Selnevel.IJ.Common.Logger
 
             // The default arguments come first, then -i with the adapter index, then the output
             // file.
-            return this.dafaultArgs + " " + id + " " + outFileName;
+            return this.defaultArgs + " " + id + " " + outFileName;
         }
 
         /// <summary>
