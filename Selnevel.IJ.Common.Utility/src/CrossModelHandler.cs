@@ -143,7 +143,7 @@ namespace Selnevel.IJ.Common.Utility
             // learn whether sends are still pending.
             // 未完了の解析イベント件数を増やす
             IncrementAppAnalyzeRemains();
-            var task = Task.Run(() =>
+            Task.Run(() =>
             {
                 // Exceptions from the handler are logged and swallowed, because nothing observes
                 // this task's result.
@@ -180,7 +180,7 @@ namespace Selnevel.IJ.Common.Utility
             // captured by reference, not copied here.
             // 未完了の解析イベント件数を増やす
             IncrementAppAnalyzeRemains();
-            var task = Task.Run(() =>
+            Task.Run(() =>
             {
                 try
                 {

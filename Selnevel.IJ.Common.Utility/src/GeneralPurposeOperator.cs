@@ -125,13 +125,13 @@ namespace Selnevel.IJ.Common.Utility
         /// <returns>割りあてたメモリへのポインタ</returns>
         public static IntPtr AllocHGlobalWithInitialize(int size)
         {
-            var IntPtr = Marshal.AllocHGlobal(size);
-            var ars = new byte[size];
+            var pointer = Marshal.AllocHGlobal(size);
+            var zeroBytes = new byte[size];
             // Copies a zeroed array into the block so it starts filled with zeros; the caller must
             // free the block with Marshal.FreeHGlobal.
-            Marshal.Copy(ars, 0, IntPtr, size);
+            Marshal.Copy(zeroBytes, 0, pointer, size);
 
-            return IntPtr;
+            return pointer;
         }
 
         /// <summary>
@@ -247,8 +247,8 @@ namespace Selnevel.IJ.Common.Utility
                 // Opened for reading only, so a read-only file, or one shared for reading, is read.
                 using (var fs = new FileStream(jsonFilePath, FileMode.Open, FileAccess.Read))
                 {
-                    var ejs = new DataContractJsonSerializer(typeof(T));
-                    jsonData = ejs?.ReadObject(fs) as T;
+                    var serializer = new DataContractJsonSerializer(typeof(T));
+                    jsonData = serializer.ReadObject(fs) as T;
                 }
 
                 CrossModelHandler.TraceLog("ReadJson Success : " + jsonFilePath);
@@ -327,18 +327,17 @@ namespace Selnevel.IJ.Common.Utility
                     Directory.CreateDirectory(directoryPath);
                 }
 
-                string jsonStr;
                 var ms = new MemoryStream();
-                var ejs = new DataContractJsonSerializer(typeof(T));
+                var serializer = new DataContractJsonSerializer(typeof(T));
                 // The final true makes the writer indent the JSON.
                 using (var writer = JsonReaderWriterFactory.CreateJsonWriter(ms, Encoding.UTF8, false, true))
                 {
-                    ejs.WriteObject(writer, value);
+                    serializer.WriteObject(writer, value);
                     writer.Flush();
                 }
 
                 // JsonSerializerが不要なエスケープ処理を行う仕様で出力ファイルを読みにくくなるため出力文字列を置換する
-                jsonStr = Encoding.UTF8.GetString(ms.ToArray()).Replace("\\/", "/");
+                string jsonStr = Encoding.UTF8.GetString(ms.ToArray()).Replace("\\/", "/");
 
                 CrossModelHandler.TraceLog("write json data : " + jsonStr);
 
@@ -367,17 +366,15 @@ namespace Selnevel.IJ.Common.Utility
         private static void CollectLogReadJsonData<T>(T readData)
             where T : class
         {
-            var ejs = new DataContractJsonSerializer(typeof(T));
-            string jsonStr = null;
-
+            var serializer = new DataContractJsonSerializer(typeof(T));
             var ms = new MemoryStream();
             using (var writer = JsonReaderWriterFactory.CreateJsonWriter(ms, Encoding.UTF8, false, true))
             {
-                ejs.WriteObject(writer, readData);
+                serializer.WriteObject(writer, readData);
             }
 
             // JsonSerializerが不要なエスケープ処理を行う仕様で出力ファイルを読みにくくなるため出力文字列を置換する
-            jsonStr = Encoding.UTF8.GetString(ms.ToArray()).Replace("\\/", "/");
+            string jsonStr = Encoding.UTF8.GetString(ms.ToArray()).Replace("\\/", "/");
 
             CrossModelHandler.TraceLog("write json data : " + jsonStr);
         }
