@@ -90,11 +90,9 @@ namespace Selnevel.IJ.Common.ViewModel.Activity
 
         public static ViewActivity Find(Predicate<ViewActivity> match)
         {
-           // ToList copies the history before the search, so the predicate runs over a snapshot.
-           // The result is null when nothing matches.
-           var viewActivity = ListAllAsReadOnly().ToList().Find(match);
-
-            return viewActivity;
+            // ToList copies the history before the search, so the predicate runs over a snapshot.
+            // The result is null when nothing matches.
+            return ListAllAsReadOnly().ToList().Find(match);
         }
 
         public static ViewActivity FindLast(Predicate<ViewActivity> match)

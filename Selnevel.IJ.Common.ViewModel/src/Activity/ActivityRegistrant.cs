@@ -39,9 +39,9 @@ namespace Selnevel.IJ.Common.ViewModel.Activity
             // along the same chain.
             if (previousActivity?.ExecutedCommandList?.LastOrDefault()?.CommandType == ViewCommandType.Back)
             {
-                var pa = ActivityHistory.ListAllAsReadOnly().FirstOrDefault(p => p.ID == previousActivity.IDtoBack);
-                var iDtoBack = pa?.IDtoBack;
-                if (pa?.ViewStateList == null)
+                var backActivity = ActivityHistory.ListAllAsReadOnly().FirstOrDefault(p => p.ID == previousActivity.IDtoBack);
+                var iDtoBack = backActivity?.IDtoBack;
+                if (backActivity?.ViewStateList == null)
                 {
                     // When the target or its state is not found, the state list is null.
                     // GetOrInitializeState then always returns the initial value, and
@@ -52,7 +52,7 @@ namespace Selnevel.IJ.Common.ViewModel.Activity
                 {
                     // The list and its ViewState objects are copied, so assigning StateValue on
                     // this screen leaves the older entry as it was.
-                    var sourceViewStateList = pa.ViewStateList.Select(v => new ViewState(v.StateName, v.StateValue)).ToList();
+                    var sourceViewStateList = backActivity.ViewStateList.Select(v => new ViewState(v.StateName, v.StateValue)).ToList();
                     currentViewActivity = new ViewActivity(viewModelName, isSkipOnBack, NavigateState.OnBack, sourceViewStateList, iDtoBack);
                 }
             }
@@ -63,8 +63,7 @@ namespace Selnevel.IJ.Common.ViewModel.Activity
                 // becomes null.
                 while (previousActivity != null && previousActivity.IsSkipOnBack)
                 {
-                    var a = ActivityHistory.ListAllAsReadOnly();
-                    previousActivity = a?.FirstOrDefault(p => p.ID == previousActivity?.IDtoBack);
+                    previousActivity = ActivityHistory.ListAllAsReadOnly().FirstOrDefault(p => p.ID == previousActivity?.IDtoBack);
                 }
 
                 var iDtoBack = previousActivity?.ID;
@@ -110,13 +109,13 @@ namespace Selnevel.IJ.Common.ViewModel.Activity
                 return;
             }
 
-            var view = currentViewActivity?.ExecutedProcessList;
+            var executedProcessList = currentViewActivity?.ExecutedProcessList;
             // Process results are keyed by name, so running the same process again overwrites its
             // result. Commands, in contrast, are always appended.
-            var viewProcess = view?.Find(p => p.ProcessName == processName);
+            var viewProcess = executedProcessList?.Find(p => p.ProcessName == processName);
             if (viewProcess == null)
             {
-                view?.Add(new ViewProcess(processName, processResult));
+                executedProcessList?.Add(new ViewProcess(processName, processResult));
             }
             else
             {

@@ -586,12 +586,12 @@ namespace Selnevel.IJ.Common.ViewModel.Base
 
         protected void EnableExitButton()
         {
-            ViewModelCommand?.EnabaleExitButton();
+            ViewModelCommand?.EnableExitButton();
         }
 
         protected void DisableExitButton()
         {
-            ViewModelCommand?.DisabaleExitButton();
+            ViewModelCommand?.DisableExitButton();
         }
 
         protected void HideWindow()

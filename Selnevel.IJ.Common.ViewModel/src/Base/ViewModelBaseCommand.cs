@@ -198,7 +198,7 @@ namespace Selnevel.IJ.Common.ViewModel.Base
         /// <summary>
         /// Exitボタン活性
         /// </summary>
-        internal void EnabaleExitButton()
+        internal void EnableExitButton()
         {
             uiControlHandler?.EnableExitButton();
         }
@@ -206,7 +206,7 @@ namespace Selnevel.IJ.Common.ViewModel.Base
         /// <summary>
         /// Exitボタン非活性
         /// </summary>
-        internal void DisabaleExitButton()
+        internal void DisableExitButton()
         {
             uiControlHandler?.DisableExitButton();
         }
@@ -330,7 +330,7 @@ namespace Selnevel.IJ.Common.ViewModel.Base
             {
                 // AutoNavigateCommand waits in 10 ms steps for the running command to end instead
                 // of being dropped. It holds syncObject while it waits.
-                if ("AutoNavigateCommand" == commandName)
+                if (nameof(ViewModelBase.AutoNavigateCommand) == commandName)
                 {
                     Thread.Sleep(10);
                     return CanExecuteCommand(commandName);
