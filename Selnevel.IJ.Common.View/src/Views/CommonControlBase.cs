@@ -18,12 +18,12 @@ namespace Selnevel.IJ.Common.View.Views
         /// <summary>
         /// フォーカスが変更されたコントロール一覧
         /// </summary>
-        private readonly List<IInputElement> FocusableChangedCtrl = new List<IInputElement>();
+        private readonly List<IInputElement> focusableChangedControls = new List<IInputElement>();
 
         /// <summary>
         /// フォーカスが変更されたデータグリッド一覧
         /// </summary>
-        private readonly List<DataGrid> FocusableChangedDataGrid = new List<DataGrid>();
+        private readonly List<DataGrid> focusableChangedDataGrids = new List<DataGrid>();
 
         /// <summary>
         /// 元々IsDefaultがTrueに設定されていたボタン
@@ -101,19 +101,19 @@ namespace Selnevel.IJ.Common.View.Views
             restoreDefaultButton = null;
 
             // フォーカスが有効なものとして保持していたものの情報をクリア
-            FocusableChangedCtrl.Clear();
+            focusableChangedControls.Clear();
 
             // データグリッドの入力禁止行動を行うために
             // 保存しておいたものの情報をクリア
-            FocusableChangedDataGrid.Clear();
+            focusableChangedDataGrids.Clear();
         }
 
         /// <summary>
         /// 無効化が指定された場合は、既定ボタン(IsDefault)を無効にする(DependencyObject配下のものに対して再帰)
-        /// 有効化が指定された場合は、無効化した既定ボタン(IsDefault)を有効にする(FocusableChangedCtrlに格納されているものに対して)
+        /// 有効化が指定された場合は、無効化した既定ボタン(IsDefault)を有効にする(focusableChangedControlsに格納されているものに対して)
         /// 無効化が指定された場合は、DependencyObject配下にあるFocusable
         /// (DependencyObject配下のデータグリッドセルを選択可能にしているもの対して再帰)を無効に
-        /// 有効化が指定された場合は、無効化したFocusable(FocusableChangedCtrlに格納されているものに対して)を有効にする
+        /// 有効化が指定された場合は、無効化したFocusable(focusableChangedControlsに格納されているものに対して)を有効にする
         /// - コントロールの中にコントロールがある場合は、LogicalTreeHelperではイベントが取れないので再起処理を行う
         /// - データグリッドのセルを選択可能にしている場合は、IsEnabledを制御しても有効にならない
         /// </summary>
@@ -127,31 +127,21 @@ namespace Selnevel.IJ.Common.View.Views
             {
                 foreach (var ch in LogicalTreeHelper.GetChildren(dp))
                 {
-                    // 既定ボタンを処理するために保持しているもの
-                    Button childButton;
-
-                    // 操作不可にしたため、無効化後の復元処理で動くように保持しておくもの
-                    IInputElement changefocusabledCtrl;
-
-                    // 操作不可にしたため、無効後の復元処理で動くように保持しておくもの
-                    DataGrid changefocusabledDataGrid;
-
                     // A child can match several of the checks below (a DataGrid is also an
                     // IInputElement), so each check runs independently rather than as else-if.
-                    if (ch is IInputElement ch_to_IInputElement)
+                    if (ch is IInputElement inputElement)
                     {
                         // Focusable をTrueにしていたものを対象に処理を行うように設定
-                        if (ch_to_IInputElement.Focusable)
+                        if (inputElement.Focusable)
                         {
                             //---------------------------------------
                             // 無効後の復元のための情報を保持
-                            changefocusabledCtrl = ch_to_IInputElement;
                             // Only controls that were focusable are recorded, so restore never
                             // makes a control focusable that started out non-focusable.
-                            FocusableChangedCtrl.Add(changefocusabledCtrl);
+                            focusableChangedControls.Add(inputElement);
 
                             // 無効化する場合の処理
-                            ch_to_IInputElement.Focusable = isToEnable;
+                            inputElement.Focusable = isToEnable;
                         }
                     }
 
@@ -160,10 +150,9 @@ namespace Selnevel.IJ.Common.View.Views
                     {
                         //---------------------------------------
                         // 無効後の復元のための情報を保持
-                        changefocusabledDataGrid = dg;
                         // Every DataGrid is recorded even if none of its rows were changed;
                         // restore re-reads the rows rather than relying on a saved list.
-                        FocusableChangedDataGrid.Add(changefocusabledDataGrid);
+                        focusableChangedDataGrids.Add(dg);
 
                         // 無効化する場合の処理
                         for (var i = 0; i < dg.Items.Count; i++)
@@ -178,21 +167,20 @@ namespace Selnevel.IJ.Common.View.Views
                     }
 
                     // IsDefaultをTrue(既定ボタン)にしているButtonに対して処理を行う
-                    if (ch is Button chBut)
+                    if (ch is Button button)
                     {
                         // Only one button is kept; if several default buttons exist under the
                         // tree, the last one found is the one restored.
-                        if (chBut.IsDefault)
+                        if (button.IsDefault)
                         {
                             //---------------------------------------
                             // 無効後の復元のための情報を保持
-                            childButton = chBut;
                             // The saved records belong to this instance, so each control
                             // restores only what its own disabling changed.
-                            restoreDefaultButton = childButton;
+                            restoreDefaultButton = button;
 
                             // 無効化する場合の処理
-                            childButton.IsDefault = isToEnable;
+                            button.IsDefault = isToEnable;
                         }
                     }
 
@@ -218,13 +206,13 @@ namespace Selnevel.IJ.Common.View.Views
                 }
 
                 // フォーカス可能だったコントロールを有効化する場合はここで行う
-                foreach (var fwr in FocusableChangedCtrl)
+                foreach (var inputElement in focusableChangedControls)
                 {
-                    fwr.Focusable = true;
+                    inputElement.Focusable = true;
                 }
 
                 // データグリッドの選択可能アクションを復元
-                foreach (var dg in FocusableChangedDataGrid)
+                foreach (var dg in focusableChangedDataGrids)
                 {
                     // Rows are looked up again here, so rows generated after disabling or removed
                     // since are handled according to the current item containers.

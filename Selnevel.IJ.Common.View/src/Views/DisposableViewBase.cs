@@ -12,7 +12,7 @@ namespace Selnevel.IJ.Common.View.Views
     {
         // 二重廃棄をチェックするフラグ
         private bool disposed;
-        private readonly object syncObject = new object { };
+        private readonly object syncObject = new object();
 
         /// <summary>
         /// ファイナライザー

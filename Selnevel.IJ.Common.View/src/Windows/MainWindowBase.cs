@@ -538,9 +538,7 @@ namespace Selnevel.IJ.Common.View.Windows
                 throw new ArgumentNullException(nameof(window));
             }
 
-            var windowHwnd = new System.Windows.Interop.WindowInteropHelper(window).Handle;
-
-            return windowHwnd;
+            return new System.Windows.Interop.WindowInteropHelper(window).Handle;
         }
 
         /// <summary>KeyWindowのWindowDPIを取得します</summary>
