@@ -49,10 +49,5 @@ namespace Selnevel.IJ.Common.AppModel.Base
         {
             return this.allAlmTagNameList.Contains(base.TagName);
         }
-
-        public override string ToString()
-        {
-            return base.ToString();
-        }
     }
 }
